@@ -1,0 +1,148 @@
+using System;
+using UnityEngine;
+
+public class NotificationsHandler : MonoBehaviour
+{
+    public static NotificationsHandler Instance;
+
+    public bool UseNotifications = true;
+
+    public NotificationClass[] Notifications = new NotificationClass[13];
+
+    void Awake()
+    {
+        Instance = this;
+    }
+
+    void Start()
+    {
+        DateTime time = DateTime.Now;
+
+        // 1440 minutes is 24 hours from launch.
+        time = time.AddMinutes(1440);
+
+        // Index 12 is the last slot of the 13-entry array.
+        Instance.AddNotification(12, "Your waterslides are waiting!", "Play now and race down the new slides!", "Group_PlayAgain", time);
+
+        // A stored 1 turns notifications off; a missing key or 0 leaves them on.
+        this.UseNotifications = PlayerPrefs.GetInt("UseNotifications", 0) == 1 ? false : true;
+
+        if (!this.UseNotifications)
+        {
+            CancelAllNotifications();
+        }
+    }
+
+    public void CancelAllNotifications()
+    {
+        for (int i = 0; i < Notifications.Length; i++)
+        {
+            // Now minus FinTime is negative only while the notification is still due.
+            var timeSpan = DateTime.Now.Subtract(Notifications[i].FinTime);
+            var lol = (int)Mathf.Abs((float)timeSpan.TotalSeconds);
+
+            var negSeconds = (int)timeSpan.TotalSeconds;
+
+            if (negSeconds < 0)
+            {
+                // An empty title makes SetupNotifications skip this entry.
+                Notifications[i].Title = string.Empty;
+            }
+        }
+    }
+
+    public void CancelNotification(int ID)
+    {
+
+    }
+
+    public void SetNotification(int ID, string Title, string Body, string Group, int Seconds)
+    {
+        if (UseNotifications)
+        {
+          // cancel notification
+            CancelNotification(ID);
+
+            var identifier = ID;
+
+            var title = Title;
+            var body = Body;
+
+            var secondsToAdd = (int)Mathf.Abs(Seconds);
+            var minutesToAdd = 0;
+            var hoursToAdd = 0;
+
+            // Example: 3725 seconds becomes 1 hour, 2 minutes, 5 seconds.
+            while (secondsToAdd >= 60)
+            {
+                secondsToAdd -= 60;
+                minutesToAdd++;
+            }
+
+            while (minutesToAdd >= 60)
+            {
+                minutesToAdd -= 60;
+                hoursToAdd += 1;
+            }
+
+            var timer = new TimeSpan(hoursToAdd, minutesToAdd, secondsToAdd);
+        }
+    }
+
+    public void AddNotification(int ID, string Title, string Body, string Group, DateTime FinTime)
+    {
+        // Only fills slots that already hold an object. An ID outside 0 to 12 throws.
+        if (Notifications[ID] != null)
+        {
+            Notifications[ID].Title = Title;
+            Notifications[ID].Body = Body;
+            Notifications[ID].Group = Group;
+            Notifications[ID].FinTime = FinTime;
+        }
+    }
+
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Space))
+        {
+            SetupNotifications();
+        }
+    }
+
+    public void SetupNotifications()
+    {
+        for (int i = 0; i < Notifications.Length; i++)
+        {
+            if(Notifications[i].Title.Length > 0)
+            {
+                var timeSpan = DateTime.Now.Subtract(Notifications[i].FinTime);
+                // The seconds left until FinTime. For example, 90 seconds ahead gives 90.
+                var lol = (int)Mathf.Abs((float)timeSpan.TotalSeconds);
+
+                var negSeconds = (int)timeSpan.TotalSeconds;
+
+                if (negSeconds < 0)
+                {
+                    Instance.SetNotification(i, Notifications[i].Title, Notifications[i].Body, Notifications[i].Group, lol);
+                }
+            }                      
+        }
+    }
+
+    void OnApplicationFocus(bool hasFocus)
+    {
+        if (hasFocus)
+        {
+            // Pause re-arms future notifications, and returning to focus clears them again.
+            CancelAllNotifications();
+        }
+    }
+       
+    void OnApplicationPause(bool pauseStatus)
+    {
+        if (pauseStatus)
+        {
+            SetupNotifications();
+        }
+    }
+}
