@@ -24,6 +24,17 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   public string SlideName = string.Empty;
   [SyncVar(hook = "OnCartChange")]
   public string CartName = string.Empty;
+  /// <summary>
+  /// The owner's pose as the server last stored it (dirty bits 8 and 16).
+  /// </summary>
+  [SyncVar(hook = "OnPositionChange")]
+  public Vector3 LatestPos;
+  [SyncVar(hook = "OnRotationChange")]
+  public Vector3 LatestRot;
+  private Vector3 LastPos;
+  private Vector3 LastRot;
+  private List<Vector3> PositionSync;
+  private List<Vector3> RotationSync;
   public Animator CurrentAni;
   public GameObject CurrentSlide;
   public GameObject CurrentCart;

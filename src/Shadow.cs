@@ -7,6 +7,7 @@ public partial class Shadow : MonoBehaviour
     int FrameSkip;
 
     Transform Parent;
+    Vector3 LastPos;
 
 	// Use this for initialization
 	void Start ()

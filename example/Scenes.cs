@@ -1,0 +1,220 @@
+using System;
+using System.Reflection;
+using EZCameraShake;
+using Photon.Pun;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The scenes, built in code with their fields wired as the scene files would wire them. Art is
+/// blank: sprites, clips and meshes are empty placeholders.
+/// </summary>
+public static class Scenes
+{
+    public static void Register()
+    {
+        SceneManager.Register(0, "Loading", LoadingScreen);
+        SceneManager.Register(1, "Waterpark", Park);
+    }
+
+    static GameObject Make(string name, Transform parent = null, Vector3 position = default, params Type[] components)
+    {
+        GameObject go = new GameObject(name, components);
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.transform.localPosition = position;
+        return go;
+    }
+
+    static GameObject UI(string name, Transform parent, params Type[] components) =>
+        Make(name, parent, default, Prepend(typeof(RectTransform), components));
+
+    static Type[] Prepend(Type first, Type[] rest)
+    {
+        Type[] all = new Type[rest.Length + 1];
+        all[0] = first;
+        rest.CopyTo(all, 1);
+        return all;
+    }
+
+    static Text Label(string name, Transform parent) => UI(name, parent, typeof(Text)).GetComponent<Text>();
+
+    static GameObject Hidden(GameObject go)
+    {
+        go.SetActive(false);
+        return go;
+    }
+
+    /// <summary>Sets a private [SerializeField] field, as the scene file does.</summary>
+    static void Wire(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+
+    static Sprite Art(string name) => new Sprite { name = name };
+    static AudioClip Clip(string name) => new AudioClip { name = name };
+
+    static ScreenFader Fader(Transform canvas)
+    {
+        GameObject go = UI("ScreenFader", canvas, typeof(Image), typeof(ScreenFader));
+        ScreenFader fader = go.GetComponent<ScreenFader>();
+        fader.Fader = go.GetComponent<Image>();
+        fader.Fader.color = Color.black;
+        return fader;
+    }
+
+    public static void LoadingScreen()
+    {
+        Transform canvas = Make("Canvas").transform;
+        Fader(canvas);
+
+        GameObject loader = UI("Loader", canvas, typeof(MoveToGameScene));
+        MoveToGameScene move = loader.GetComponent<MoveToGameScene>();
+        Wire(move, "loadingProgbar", UI("LoadingBar", canvas, typeof(Slider)).GetComponent<Slider>());
+        Wire(move, "loadingText", Label("LoadingText", canvas));
+        move.PermissionPopUp = Hidden(UI("PermissionPopUp", canvas));
+
+        UI("ContinueButton", canvas, typeof(Continue));
+    }
+
+    public static void Park()
+    {
+        Transform canvas = Make("Canvas").transform;
+        Transform world = Make("World").transform;
+
+        // GROUND, SLOPE AND POOL
+        BoxCollider ground = Make("Ground", world, new Vector3(0, -0.5f, 0), typeof(BoxCollider)).GetComponent<BoxCollider>();
+        ground.size = new Vector3(40, 1, 40);
+        GameObject slope = Make("Slope", world, new Vector3(-15, 1, 0), typeof(BoxCollider));
+        slope.transform.rotation = Quaternion.Euler(0, 0, 50);
+        slope.GetComponent<BoxCollider>().size = new Vector3(6, 1, 6);
+        BoxCollider poolFloor = Make("PoolFloor", world, new Vector3(0, -6.5f, 35), typeof(BoxCollider)).GetComponent<BoxCollider>();
+        poolFloor.size = new Vector3(30, 1, 30);
+
+        GameObject water = Make("Water", world, new Vector3(0, -3, 35), typeof(BoxCollider), typeof(MeshFilter));
+        water.tag = "Water";
+        water.GetComponent<BoxCollider>().isTrigger = true;
+        water.GetComponent<BoxCollider>().size = new Vector3(30, 6, 30);
+        water.GetComponent<MeshFilter>().sharedMesh = new Mesh
+        {
+            name = "WaterVolume",
+            vertices = new[] { new Vector3(-15, -3, -15), new Vector3(15, -3, 15), new Vector3(-15, 2.5f, -15), new Vector3(15, 2.5f, 15) },
+        };
+        Transform waterPlane = Make("WaterPlane", world, new Vector3(0, -0.5f, 35)).transform;
+
+        // PLAYER
+        GameObject player = Make("Player", null, new Vector3(0, 1, 0), typeof(Rigidbody), typeof(CapsuleCollider), typeof(PlayerController));
+        player.tag = "Player";
+        PlayerController pc = player.GetComponent<PlayerController>();
+        pc.CanSlide = true;
+        pc.PM_Movement = new PhysicMaterial { name = "Movement" };
+        pc.PM_Sliding = new PhysicMaterial { name = "Sliding" };
+        pc.CharacterAnimator = Make("Boy", player.transform, default, typeof(Animator), typeof(MeshRenderer)).GetComponent<Animator>();
+        pc.LowestPoint = Make("LowestPoint", player.transform, new Vector3(0, -1, 0)).transform;
+        pc.BreathingBubbles = Make("BreathingBubbles", player.transform, new Vector3(0, 1, 0), typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        pc.SlideObjects = Make("SlideObjects", player.transform);
+        pc.CoasterObjects = Make("CoasterObjects", player.transform);
+        pc.MovementJoystick = Make("Joystick", canvas, new Vector3(150, 150, 0), typeof(Joystick)).GetComponent<Joystick>();
+        Make("Shadow", null, new Vector3(0, 0.1f, 0), typeof(Shadow)).GetComponent<Shadow>().Target = player.transform;
+
+        // CAMERA
+        GameObject rig = Make("CameraRig", null, new Vector3(0, 4, -6), typeof(CameraMovement), typeof(CameraEffects));
+        rig.GetComponent<CameraMovement>().Target = player.transform;
+        rig.GetComponent<CameraEffects>().TargetWaterPlane = waterPlane;
+        GameObject cam = Make("Main Camera", rig.transform, default, typeof(Camera), typeof(CameraShaker));
+        cam.tag = "MainCamera";
+
+        // MANAGERS
+        GameObject managers = Make("Managers");
+        GameManager gm = managers.AddComponent<GameManager>();
+        gm.UI_Gold = Make("GoldCounter", canvas, new Vector3(1200, 680, 0), typeof(Text)).transform;
+
+        AudioManager audio = managers.AddComponent<AudioManager>();
+        audio.Source = Make("AudioSource", managers.transform, default, typeof(AudioSource)).GetComponent<AudioSource>();
+        audio.Audio_EmoteMusic = Make("EmoteMusic", managers.transform, default, typeof(AudioSource)).GetComponent<AudioSource>();
+        audio.Audio_Coin = Clip("Coin");
+        audio.Audio_Click = Clip("Click");
+        audio.Audio_GetDiamonds = Clip("GetDiamonds");
+        audio.Audio_GroundImpact = Clip("GroundImpact");
+        audio.Audio_Jump = new[] { Clip("Jump_1"), Clip("Jump_2") };
+        audio.Audio_WaterSplash = new[] { Clip("Splash_1"), Clip("Splash_2") };
+        audio.Audio_EmoteSongs = new[] { Clip("EmoteSong_1"), Clip("EmoteSong_2") };
+
+        ParticleHandler particles = managers.AddComponent<ParticleHandler>();
+        particles.Particles = new[]
+        {
+            Make("PS_JumpAndLand", world, default, typeof(ParticleSystem)).GetComponent<ParticleSystem>(),
+            Make("PS_WaterSplash", world, default, typeof(ParticleSystem)).GetComponent<ParticleSystem>(),
+        };
+        UI("UIParticles", canvas, typeof(UIParticleHandler)).GetComponent<UIParticleHandler>().Sprites = new[] { Art("Coin"), Art("Star") };
+
+        // UI
+        UIHandler ui = managers.AddComponent<UIHandler>();
+        ui.InfoText = Label("InfoText", canvas);
+        ui.MENU_Settings = Hidden(UI("MENU_Settings", canvas, typeof(SettingsMenu)));
+        ui.MENU_SelectMission = Hidden(UI("MENU_SelectMission", canvas));
+        ui.MENU_UnlockNewEnvironment = Hidden(UI("MENU_UnlockNewEnvironment", canvas));
+        ui.POPUP_RcSpecialOffer = Hidden(UI("POPUP_RcSpecialOffer", canvas));
+        ui.UI_EnterSlide = Hidden(UI("UI_EnterSlide", canvas));
+        ui.UI_EnterCoaster = Hidden(UI("UI_EnterCoaster", canvas));
+        ui.UI_EnterBoat = Hidden(UI("UI_EnterBoat", canvas));
+        ui.UI_NextDiscoSong = Hidden(UI("UI_NextDiscoSong", canvas));
+
+        SettingsMenu settings = ui.MENU_Settings.GetComponent<SettingsMenu>();
+        settings.Btn_AudioON = SettingsButton("Btn_AudioON", ui.MENU_Settings.transform);
+        settings.Btn_AudioOFF = SettingsButton("Btn_AudioOFF", ui.MENU_Settings.transform);
+        settings.Btn_NotificationsYes = SettingsButton("Btn_NotificationsYes", ui.MENU_Settings.transform);
+        settings.Btn_NotificationsNo = SettingsButton("Btn_NotificationsNo", ui.MENU_Settings.transform);
+
+        // MISSIONS
+        MissionHandler missions = managers.AddComponent<MissionHandler>();
+        Transform list = UI("MissionList", ui.MENU_SelectMission.transform).transform;
+        GameObject template = Hidden(UI("MissionButton", list, typeof(MissionButton)));
+        MissionButton button = template.GetComponent<MissionButton>();
+        button.Title = Label("Title", template.transform);
+        button.Description = Label("Description", template.transform);
+        button.Reward = Label("Reward", template.transform);
+        missions.UIButtonTemplate = template;
+        GameObject pop = UI("MissionPop", canvas, typeof(Animator));
+        missions.MissionPopAni = pop.GetComponent<Animator>();
+        missions.MissionPopTitleText = Label("MissionPopTitle", pop.transform);
+        missions.MissionPopCoinText = Label("MissionPopCoins", pop.transform);
+        missions.Missions = new[]
+        {
+            new Mission { MissionTitle = "Coin collector", MissionDescription = "Collect 5 coins", MissionEnum = MissionHandler.MissionEnum.Collect_Coins, Amount = 5 },
+            new Mission { MissionTitle = "Blue slide", MissionDescription = "Ride the blue slide", MissionEnum = MissionHandler.MissionEnum.Waterpark_Ride_Blue, Amount = 1 },
+            new Mission { MissionTitle = "Coaster", MissionDescription = "Ride the coaster", MissionEnum = MissionHandler.MissionEnum.Waterpark_Ride_Coaster, Amount = 1 },
+            new Mission { MissionTitle = "Island hop", MissionDescription = "Jump the boat to island 1", MissionEnum = MissionHandler.MissionEnum.Boat_Jump_Island_1, Amount = 1 },
+        };
+
+        // TUTORIALS
+        TutorialHandler tutorial = managers.AddComponent<TutorialHandler>();
+        tutorial.Screens = new[] { UI("Tutorial_Joystick", canvas), UI("Tutorial_Jump", canvas) };
+
+        LobbyTutorial lobby = managers.AddComponent<LobbyTutorial>();
+        lobby.TutorialParent = UI("LobbyTutorial", canvas);
+        lobby.TutorialParts = new TutorialPart[3];
+        for (int i = 0; i < lobby.TutorialParts.Length; i++)
+        {
+            lobby.TutorialParts[i] = new TutorialPart
+            {
+                Screen = UI("LobbyTutorial_" + i, lobby.TutorialParent.transform),
+                CameraPosition = Make("LobbyTutorialCamera_" + i, world, new Vector3(10 * i - 10, 8, -10)).transform,
+            };
+        }
+
+        // NOTIFICATIONS
+        NotificationsHandler notifications = managers.AddComponent<NotificationsHandler>();
+        for (int i = 0; i < notifications.Notifications.Length; i++)
+        {
+            notifications.Notifications[i] = new NotificationClass();
+        }
+
+        Fader(canvas);
+    }
+
+    static Image SettingsButton(string name, Transform menu)
+    {
+        GameObject go = UI(name, menu, typeof(Image), typeof(SpriteSwap), typeof(UIScaler));
+        go.GetComponent<SpriteSwap>().sprites = new[] { Art(name + "_Off"), Art(name + "_On") };
+        return go.GetComponent<Image>();
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Loads the example's scenes on a clean store and acts as the physics engine would.</summary>
+public static class Park
+{
+    static Park()
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "waterslide-tests-" + Environment.ProcessId));
+        Debug.Quiet = true;
+        Scenes.Register();
+    }
+
+    /// <summary>Scene 1 after its first frame; the tutorials count as done unless asked for.</summary>
+    public static void Load(bool tutorials = false)
+    {
+        PlayerPrefs.DeleteAll();
+        if (!tutorials)
+        {
+            PlayerPrefs.SetInt("TutorialFinished", 1);
+            PlayerPrefs.SetInt("LobbyTutorialFinished", 1);
+        }
+        Debug.Lines.Clear();
+        SceneManager.LoadScene(1);
+        PlayerLoop.RunFrame();
+    }
+
+    public static PlayerController Player => PlayerController.Instance;
+
+    public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    /// <summary>A trigger with that tag (and name) in the world, entered by the player.</summary>
+    public static GameObject Enter(string tag, string name = null, GameObject target = null)
+    {
+        GameObject trigger = new GameObject(name ?? tag, typeof(BoxCollider)) { tag = tag };
+        trigger.GetComponent<BoxCollider>().isTrigger = true;
+        (target ?? Player.gameObject).SendMessage("OnTriggerEnter", trigger.GetComponent<BoxCollider>());
+        return trigger;
+    }
+}
