@@ -17,7 +17,7 @@ public static class Park
     }
 
     /// <summary>Scene 1 after its first frame; the tutorials count as done unless asked for.</summary>
-    public static void Load(bool tutorials = false)
+    public static void Load(bool tutorials = false, int scene = 1)
     {
         PlayerPrefs.DeleteAll();
         if (!tutorials)
@@ -26,13 +26,15 @@ public static class Park
             PlayerPrefs.SetInt("LobbyTutorialFinished", 1);
         }
         Debug.Lines.Clear();
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(scene);
         PlayerLoop.RunFrame();
     }
 
     public static PlayerController Player => PlayerController.Instance;
 
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    public static T Named<T>(string name) => Scene.Objects.Find(g => g.name == name).GetComponent<T>();
 
     /// <summary>A trigger with that tag (and name) in the world, entered by the player.</summary>
     public static GameObject Enter(string tag, string name = null, GameObject target = null)
