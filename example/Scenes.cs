@@ -113,6 +113,10 @@ public static class Scenes
         pc.SlideObjects = Make("SlideObjects", player.transform);
         pc.CoasterObjects = Make("CoasterObjects", player.transform);
         pc.MovementJoystick = Make("Joystick", canvas, new Vector3(150, 150, 0), typeof(Joystick)).GetComponent<Joystick>();
+        Emotes(player.transform);
+        GameObject coin = Make("Coin", world, new Vector3(0, 1, 5), typeof(BoxCollider));
+        coin.tag = "Coin";
+        coin.GetComponent<BoxCollider>().isTrigger = true;
         Make("Shadow", null, new Vector3(0, 0.1f, 0), typeof(Shadow)).GetComponent<Shadow>().Target = player.transform;
 
         // CAMERA
@@ -209,6 +213,15 @@ public static class Scenes
         }
 
         Fader(canvas);
+    }
+
+    static PopUpEmotes Emotes(Transform owner)
+    {
+        PopUpEmotes emotes = owner.gameObject.AddComponent<PopUpEmotes>();
+        emotes.EmoteTransform = Make("Emote", owner, new Vector3(0, 2.5f, 0), typeof(SpriteRenderer)).transform;
+        emotes.EmoteRenderer = emotes.EmoteTransform.GetComponent<SpriteRenderer>();
+        emotes.EmoteSprites = new[] { Art("Emote_Wave"), Art("Emote_Laugh"), Art("Emote_Heart") };
+        return emotes;
     }
 
     static Image SettingsButton(string name, Transform menu)

@@ -45,3 +45,14 @@ public static class Park
         return trigger;
     }
 }
+
+public static class Stick
+{
+    public static void Hold(float x, float y)
+    {
+        Joystick stick = Park.Find<Joystick>();
+        stick.OnPointerDown(new UnityEngine.EventSystems.PointerEventData { position = (Vector2)stick.transform.position + new Vector2(x, y) * stick.MovementRange });
+    }
+
+    public static void Release() => Park.Find<Joystick>().OnPointerUp(new UnityEngine.EventSystems.PointerEventData());
+}
