@@ -100,6 +100,19 @@ public static class Scenes
         };
         Transform waterPlane = Make("WaterPlane", world, new Vector3(0, -0.5f, 35)).transform;
 
+        // A RACING SLIDE FROM THE TOWER INTO THE POOL
+        Slide slide = Make("BlueSlide", world, default, typeof(Slide)).GetComponent<Slide>();
+        slide.Path = new[] { Make("SlideTop", slide.transform, new Vector3(0, 12, 0)).transform, Make("SlideEnd", slide.transform, new Vector3(0, 1, 30)).transform };
+        slide.Rider = Make("Rider", slide.transform).transform;
+        slide.Mission = MissionHandler.MissionEnum.Waterpark_Ride_Blue;
+        GameObject enter = Make("EnterSlide_Blue", world, new Vector3(5, 1, 5), typeof(BoxCollider), typeof(EnterSlide));
+        enter.tag = "EnterSlide";
+        enter.GetComponent<BoxCollider>().isTrigger = true;
+        EnterSlide entry = enter.GetComponent<EnterSlide>();
+        entry.TargetSlide = slide;
+        entry.IsRacingSlide = true;
+        entry.FinishDistance = 1;
+
         // PLAYER
         GameObject player = Make("Player", null, new Vector3(0, 1, 0), typeof(Rigidbody), typeof(CapsuleCollider), typeof(PlayerController));
         player.tag = "Player";

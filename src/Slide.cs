@@ -39,6 +39,9 @@ public class Slide : MonoBehaviour
         Player.localRotation = Quaternion.identity;
     }
 
+    /// <summary>
+    /// Lets the player go; the race is over once the player is off the slide.
+    /// </summary>
     public void Release()
     {
         if (Player == null)
@@ -48,6 +51,7 @@ public class Slide : MonoBehaviour
 
         Player.SetParent(null);
         Player = null;
+        GameManager.Instance.IsRacing = false;
         PlayerController.Instance.EnablePlayer();
     }
 
