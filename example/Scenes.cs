@@ -180,6 +180,7 @@ public static class Scenes
         settings.Btn_AudioOFF = SettingsButton("Btn_AudioOFF", ui.MENU_Settings.transform);
         settings.Btn_NotificationsYes = SettingsButton("Btn_NotificationsYes", ui.MENU_Settings.transform);
         settings.Btn_NotificationsNo = SettingsButton("Btn_NotificationsNo", ui.MENU_Settings.transform);
+        UI("PrivacyPolicy", ui.MENU_Settings.transform, typeof(PrivacyPolicy));
 
         // MISSIONS
         MissionHandler missions = managers.AddComponent<MissionHandler>();
