@@ -182,6 +182,33 @@ public static class Scenes
         settings.Btn_NotificationsNo = SettingsButton("Btn_NotificationsNo", ui.MENU_Settings.transform);
         UI("PrivacyPolicy", ui.MENU_Settings.transform, typeof(PrivacyPolicy));
 
+        // SKINS AND THE SPECIAL OFFER
+        Transform models = Hidden(Make("SkinModels", world)).transform;
+        SkinsHandler skins = managers.AddComponent<SkinsHandler>();
+        skins.Skins = Skins(models, "Boat", CG_IAP_Shop.IAP_Items.iap_item_boat_1, CG_IAP_Shop.IAP_Items.iap_item_boat_2);
+        skins.RaceBoats = Skins(models, "RaceBoat", CG_IAP_Shop.IAP_Items.iap_item_raceboat_1, CG_IAP_Shop.IAP_Items.iap_item_raceboat_2);
+        skins.Characters = Skins(models, "Character", CG_IAP_Shop.IAP_Items.iap_item_character_1, CG_IAP_Shop.IAP_Items.iap_item_character_2);
+        skins.CoasterCart = Skins(models, "Cart", CG_IAP_Shop.IAP_Items.iap_item_nospenderoffer1);
+        managers.AddComponent<CG_IAP_Shop>();
+        managers.AddComponent<VideoAdHandler>();
+
+        Transform popup = ui.POPUP_RcSpecialOffer.transform;
+        RemoteConfig_SpecialOffer offer = managers.AddComponent<RemoteConfig_SpecialOffer>();
+        offer.OfferImage = UI("OfferImage", popup, typeof(Image)).GetComponent<Image>();
+        offer.IapPrice = Label("IapPrice", popup);
+        offer.RewardVideosTitle = Label("RewardVideosTitle", popup);
+        offer.RvSlider = UI("RvSlider", popup, typeof(Slider)).GetComponent<Slider>();
+        offer.RewardVideoStars = new GameObject[3];
+        offer.RewardVideoInnerStars = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            offer.RewardVideoStars[i] = UI("Star_" + i, popup);
+            offer.RewardVideoInnerStars[i] = UI("InnerStar", offer.RewardVideoStars[i].transform);
+        }
+        offer.CoinPackage = UI("CoinPackage", popup);
+        offer.BtnRewardVideos = UI("BtnRewardVideos", popup);
+        offer.BtnBuyWithIap = UI("BtnBuyWithIap", popup).transform;
+
         // MISSIONS
         MissionHandler missions = managers.AddComponent<MissionHandler>();
         Transform list = UI("MissionList", ui.MENU_SelectMission.transform).transform;
@@ -227,6 +254,17 @@ public static class Scenes
         }
 
         Fader(canvas);
+    }
+
+    static Skin[] Skins(Transform models, string kind, params CG_IAP_Shop.IAP_Items[] ids)
+    {
+        Skin[] skins = new Skin[ids.Length];
+        for (int i = 0; i < ids.Length; i++)
+        {
+            string name = kind + "_" + (i + 1);
+            skins[i] = new Skin { Go = new[] { Make(name, models) }, IAP_ID = ids[i], IAPprice = (i + 1) + ",99", SkinSprite = Art(name) };
+        }
+        return skins;
     }
 
     static PopUpEmotes Emotes(Transform owner)

@@ -17,9 +17,10 @@ public static class Park
     }
 
     /// <summary>Scene 1 after its first frame; the tutorials count as done unless asked for.</summary>
-    public static void Load(bool tutorials = false, int scene = 1)
+    public static void Load(bool tutorials = false, int scene = 1, bool prefs = false)
     {
-        PlayerPrefs.DeleteAll();
+        if (!prefs) PlayerPrefs.DeleteAll();
+        Services.Store.AnswerPaid = false;
         if (!tutorials)
         {
             PlayerPrefs.SetInt("TutorialFinished", 1);
