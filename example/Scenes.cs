@@ -191,6 +191,7 @@ public static class Scenes
         skins.CoasterCart = Skins(models, "Cart", CG_IAP_Shop.IAP_Items.iap_item_nospenderoffer1);
         managers.AddComponent<CG_IAP_Shop>();
         managers.AddComponent<VideoAdHandler>();
+        managers.AddComponent<ShareHandler>();
 
         Transform popup = ui.POPUP_RcSpecialOffer.transform;
         RemoteConfig_SpecialOffer offer = managers.AddComponent<RemoteConfig_SpecialOffer>();

@@ -11,7 +11,7 @@ public static class Park
 {
     static Park()
     {
-        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "waterslide-tests-" + Environment.ProcessId));
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "waterslide-tests"));
         Debug.Quiet = true;
         Scenes.Register();
     }
