@@ -16,6 +16,7 @@ public static class Scenes
     {
         SceneManager.Register(0, "Loading", LoadingScreen);
         SceneManager.Register(1, "Waterpark", Park);
+        SceneManager.Register(2, "Island", Park);
     }
 
     static GameObject Make(string name, Transform parent = null, Vector3 position = default, params Type[] components)
@@ -35,6 +36,14 @@ public static class Scenes
         all[0] = first;
         rest.CopyTo(all, 1);
         return all;
+    }
+
+    static GameObject Trigger(string name, Transform parent, Vector3 position, string tag, params Type[] components)
+    {
+        GameObject go = Make(name, parent, position, Prepend(typeof(BoxCollider), components));
+        go.tag = tag;
+        go.GetComponent<BoxCollider>().isTrigger = true;
+        return go;
     }
 
     static Text Label(string name, Transform parent) => UI(name, parent, typeof(Text)).GetComponent<Text>();
@@ -89,9 +98,7 @@ public static class Scenes
         BoxCollider poolFloor = Make("PoolFloor", world, new Vector3(0, -6.5f, 35), typeof(BoxCollider)).GetComponent<BoxCollider>();
         poolFloor.size = new Vector3(30, 1, 30);
 
-        GameObject water = Make("Water", world, new Vector3(0, -3, 35), typeof(BoxCollider), typeof(MeshFilter));
-        water.tag = "Water";
-        water.GetComponent<BoxCollider>().isTrigger = true;
+        GameObject water = Trigger("Water", world, new Vector3(0, -3, 35), "Water", typeof(MeshFilter));
         water.GetComponent<BoxCollider>().size = new Vector3(30, 6, 30);
         water.GetComponent<MeshFilter>().sharedMesh = new Mesh
         {
@@ -105,10 +112,7 @@ public static class Scenes
         slide.Path = new[] { Make("SlideTop", slide.transform, new Vector3(0, 12, 0)).transform, Make("SlideEnd", slide.transform, new Vector3(0, 1, 30)).transform };
         slide.Rider = Make("Rider", slide.transform).transform;
         slide.Mission = MissionHandler.MissionEnum.Waterpark_Ride_Blue;
-        GameObject enter = Make("EnterSlide_Blue", world, new Vector3(5, 1, 5), typeof(BoxCollider), typeof(EnterSlide));
-        enter.tag = "EnterSlide";
-        enter.GetComponent<BoxCollider>().isTrigger = true;
-        EnterSlide entry = enter.GetComponent<EnterSlide>();
+        EnterSlide entry = Trigger("EnterSlide_Blue", world, new Vector3(5, 1, 5), "EnterSlide", typeof(EnterSlide)).GetComponent<EnterSlide>();
         entry.TargetSlide = slide;
         entry.IsRacingSlide = true;
         entry.FinishDistance = 1;
@@ -127,9 +131,7 @@ public static class Scenes
         pc.CoasterObjects = Make("CoasterObjects", player.transform);
         pc.MovementJoystick = Make("Joystick", canvas, new Vector3(150, 150, 0), typeof(Joystick)).GetComponent<Joystick>();
         Emotes(player.transform);
-        GameObject coin = Make("Coin", world, new Vector3(0, 1, 5), typeof(BoxCollider));
-        coin.tag = "Coin";
-        coin.GetComponent<BoxCollider>().isTrigger = true;
+        Trigger("Coin", world, new Vector3(0, 1, 5), "Coin");
         Make("Shadow", null, new Vector3(0, 0.1f, 0), typeof(Shadow)).GetComponent<Shadow>().Target = player.transform;
 
         // CAMERA
@@ -210,6 +212,16 @@ public static class Scenes
         offer.BtnRewardVideos = UI("BtnRewardVideos", popup);
         offer.BtnBuyWithIap = UI("BtnBuyWithIap", popup).transform;
 
+        // NETWORK, DISCO AND PORTAL
+        managers.AddComponent<AreaManager>();
+        Make("NetworkManager", null, default, typeof(CG_NetworkManager_Photon));
+        PhotonNetwork.PrefabPool["PhotonPlayer"] = Avatar(typeof(CG_MultiplayerCharacter_Photon), typeof(PhotonView), typeof(PhotonAnimatorView));
+        DiscoHandler disco = Make("Disco", world, new Vector3(-10, 0, 10), typeof(DiscoHandler), typeof(AudioSource)).GetComponent<DiscoHandler>();
+        disco.Source = disco.GetComponent<AudioSource>();
+        disco.Music = new[] { Clip("Song_1"), Clip("Song_2"), Clip("Song_3") };
+        Trigger("DiscoFloor", disco.transform, default, "NextDiscoSong");
+        Trigger("Portal", world, new Vector3(10, 1, -10), "Portal", typeof(Portal)).GetComponent<Portal>().AreaName = "Island";
+
         // MISSIONS
         MissionHandler missions = managers.AddComponent<MissionHandler>();
         Transform list = UI("MissionList", ui.MENU_SelectMission.transform).transform;
@@ -267,6 +279,26 @@ public static class Scenes
         }
         return skins;
     }
+
+    /// <summary>
+    /// A networked avatar, inactive: the character script and its entries, named like the player's
+    /// character and the skins' first objects.
+    /// </summary>
+    public static GameObject Avatar(Type character, params Type[] network)
+    {
+        GameObject avatar = Hidden(Make(character.Name, null, default, network));
+        Emotes(avatar.transform);
+        Component script = avatar.AddComponent(character);
+        GameObject[] chars = Entries(avatar.transform, "Boy", "Girl");
+        Wire(script, "chars", chars);
+        Wire(script, "Slides", Entries(avatar.transform, "Boat_1", "Boat_2"));
+        Wire(script, "Carts", Entries(avatar.transform, "Cart_1"));
+        Wire(script, "CurrentAni", chars[0].GetComponent<Animator>());
+        return avatar;
+    }
+
+    static GameObject[] Entries(Transform owner, params string[] names) =>
+        Array.ConvertAll(names, n => Make(n, owner, default, typeof(Animator), typeof(MeshRenderer)));
 
     static PopUpEmotes Emotes(Transform owner)
     {
