@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Services;
 
 public class NotificationsHandler : MonoBehaviour
 {
@@ -45,15 +46,15 @@ public class NotificationsHandler : MonoBehaviour
 
             if (negSeconds < 0)
             {
-                // An empty title makes SetupNotifications skip this entry.
-                Notifications[i].Title = string.Empty;
+                // Cancelled at the device only; the next pause schedules it again.
+                CancelNotification(i);
             }
         }
     }
 
     public void CancelNotification(int ID)
     {
-
+        NotificationCentre.Cancel(ID);
     }
 
     public void SetNotification(int ID, string Title, string Body, string Group, int Seconds)
@@ -86,6 +87,8 @@ public class NotificationsHandler : MonoBehaviour
             }
 
             var timer = new TimeSpan(hoursToAdd, minutesToAdd, secondsToAdd);
+
+            NotificationCentre.Schedule(identifier, title, body, Group, timer);
         }
     }
 

@@ -21,6 +21,7 @@ public static class Park
     {
         if (!prefs) PlayerPrefs.DeleteAll();
         Services.Store.AnswerPaid = false;
+        Services.NotificationCentre.Scheduled.Clear();
         if (!tutorials)
         {
             PlayerPrefs.SetInt("TutorialFinished", 1);
