@@ -286,14 +286,14 @@ public static class Scenes
     /// </summary>
     public static GameObject Avatar(Type character, params Type[] network)
     {
-        GameObject avatar = Hidden(Make(character.Name, null, default, network));
+        GameObject avatar = Hidden(Make(character.Name, null, default, Prepend(typeof(Animator), network)));
         Emotes(avatar.transform);
         Component script = avatar.AddComponent(character);
         GameObject[] chars = Entries(avatar.transform, "Boy", "Girl");
         Wire(script, "chars", chars);
         Wire(script, "Slides", Entries(avatar.transform, "Boat_1", "Boat_2"));
         Wire(script, "Carts", Entries(avatar.transform, "Cart_1"));
-        Wire(script, "CurrentAni", chars[0].GetComponent<Animator>());
+        Wire(script, "CurrentAni", avatar.GetComponent<Animator>());
         return avatar;
     }
 

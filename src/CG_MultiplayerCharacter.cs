@@ -145,7 +145,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   private void CmdSendRotationToServer(Vector3 Rot) => NetworkLatestRot = Rot;
 
   [Command]
-  private void CmdTeleport(Vector3 Pos) => Tr.position = PlayerController.Instance.Tr.position;
+  private void CmdTeleport(Vector3 Pos) => Tr.position = Pos;
 
   [ClientCallback]
   private void Teleport(Vector3 TelPos)
@@ -248,7 +248,14 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
           CurrentAni.SetBool("Grounded", PlayerController.Instance.CharacterAnimator.GetBool("Grounded"));
           CurrentAni.SetBool("Swimming", PlayerController.Instance.CharacterAnimator.GetBool("Swimming"));
         }
+        TransmitPositionAndRotation();
       }
+    }
+    else
+    {
+      // Every other copy shows the owner's pose as the server last stored it.
+      Tr.position = LatestPos;
+      Tr.eulerAngles = LatestRot;
     }
   }
 
