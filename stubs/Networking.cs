@@ -110,8 +110,6 @@ namespace UnityEngine.Networking
         {
             if (value) autoSend.Add(index); else autoSend.Remove(index);
         }
-
-        public bool GetParameterAutoSend(int index) => autoSend.Contains(index);
     }
 
     internal static class NetworkLoopback

@@ -52,22 +52,9 @@ namespace UnityEngine
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            if (original is GameObject go) return (T)(Object)Cloner.Clone(go, go.transform.position, go.transform.rotation);
-            Component c = original as Component;
-            GameObject copy = Cloner.Clone(c.gameObject, c.transform.position, c.transform.rotation);
-            return (T)(Object)copy.components[c.gameObject.components.IndexOf(c)];
-        }
+        public static GameObject Instantiate(GameObject original) => Cloner.Clone(original, original.transform.position, original.transform.rotation);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = Instantiate(original);
-            Transform t = copy is GameObject g ? g.transform : ((Component)(Object)copy).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return copy;
-        }
+        public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, position, rotation);
     }
 
     public class GameObject : Object
@@ -75,8 +62,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         bool _activeSelf = true;
         [NonSerialized] internal List<Component> components = new List<Component>();
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -186,7 +171,6 @@ namespace UnityEngine
         [NonSerialized] internal bool onFlag, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.Start(this, routine);
-        public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this);
     }
 
     public class Transform : Component
@@ -217,7 +201,6 @@ namespace UnityEngine
         internal void SetParentRaw(Transform p) { _parent = p; p.children.Add(this); }
 
         public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
 
         public Vector3 position
         {
@@ -237,15 +220,7 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
@@ -274,7 +249,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition;
-        public Vector2 sizeDelta;
     }
 
     /// <summary>Sends the engine's messages, found by name on the script's type and its bases.</summary>

@@ -8,7 +8,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-public enum PhotonTargets { All, Others }
+public enum PhotonTargets { All }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
@@ -23,7 +23,6 @@ public class PhotonStream
     public PhotonStream(bool write, List<object> data) { isWriting = write; this.data = data; }
 
     public bool isWriting { get; }
-    public bool isReading => !isWriting;
     public void SendNext(object value) => data.Add(value);
     public object ReceiveNext() => data[next++];
 }
@@ -42,7 +41,6 @@ public class PhotonView : UnityEngine.MonoBehaviour
     {
         foreach (PhotonView copy in Copies().ToArray())
         {
-            if (target == PhotonTargets.Others && copy == this) continue;
             foreach (UnityEngine.MonoBehaviour mb in copy.GetComponents<UnityEngine.MonoBehaviour>())
             {
                 MethodInfo m = mb.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -77,15 +75,12 @@ public class PhotonAnimatorView : UnityEngine.MonoBehaviour
 
 namespace Photon
 {
-    public class MonoBehaviour : UnityEngine.MonoBehaviour
-    {
-        public PhotonView photonView => GetComponent<PhotonView>();
-    }
+    public class MonoBehaviour : UnityEngine.MonoBehaviour { }
 }
 
 namespace Photon.Realtime
 {
-    public enum DisconnectCause { None, DisconnectByClientLogic, ServerTimeout }
+    public enum DisconnectCause { DisconnectByClientLogic }
 }
 
 namespace Photon.Pun

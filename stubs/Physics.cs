@@ -29,8 +29,6 @@ namespace UnityEngine
         public float height = 2;
     }
 
-    public class MeshCollider : Collider { }
-
     public class Rigidbody : Component
     {
         public Vector3 velocity;

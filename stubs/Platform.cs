@@ -30,7 +30,6 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out int v) ? v : defaultValue;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
 
         public static void SetInt(string key, int value)
         {
@@ -89,7 +88,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Space, Escape }
+    public enum KeyCode { None, Space }
 
     public static class Input
     {
@@ -107,6 +106,5 @@ namespace UnityEngine
         public static void InitState(int seed) => rng = new System.Random(seed);
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
-        public static float value => (float)rng.NextDouble();
     }
 }

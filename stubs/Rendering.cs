@@ -72,9 +72,6 @@ namespace UnityEngine
             pixels = new Color[width * height];
         }
 
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
-        public void SetPixel(int x, int y, Color c) => pixels[y * width + x] = c;
-
         /// <summary>Reads from the active RenderTexture, or from the screen, which is blank here.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
@@ -166,12 +163,10 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters[name] = false;
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0;
-        public void SetInteger(string name, int value) => parameters[name] = value;
     }
 
     public class ParticleSystem : Component
@@ -187,13 +182,11 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        public bool loop;
         public bool isPlaying { get; private set; }
         /// <summary>The clips that PlayOneShot has played, in order.</summary>
         public readonly List<AudioClip> OneShots = new List<AudioClip>();
 
         public void Play() => isPlaying = clip != null;
-        public void Stop() => isPlaying = false;
         public void PlayOneShot(AudioClip c, float volumeScale = 1) => OneShots.Add(c);
     }
 
@@ -207,14 +200,13 @@ namespace UnityEngine
     public class WWW
     {
         public byte[] bytes { get; }
-        public string error { get; }
         public bool isDone => true;
 
         public WWW(string url)
         {
             string path = url.StartsWith("file://") ? new Uri(url).LocalPath : url;
             if (File.Exists(path)) bytes = File.ReadAllBytes(path);
-            else { bytes = new byte[0]; error = "404 Not Found: " + url; }
+            else bytes = new byte[0];
         }
     }
 }
