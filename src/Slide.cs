@@ -24,10 +24,10 @@ public class Slide : MonoBehaviour
         StartSpeed = speed;
     }
 
-    public void Ride(Transform Rider_Player, float Finish_Distance)
+    public void Ride(Transform NewPlayer, float NewFinishDistance)
     {
-        Player = Rider_Player;
-        FinishDistance = Finish_Distance;
+        Player = NewPlayer;
+        FinishDistance = NewFinishDistance;
         speed = StartSpeed;
         NextPoint = 1;
 
