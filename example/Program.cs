@@ -13,7 +13,7 @@ public static class Program
         Scenes.Register();
         SceneManager.LoadScene(0);
         MoveToGameScene loader = Object.FindObjectOfType<MoveToGameScene>();
-        UnityEngine.UI.Text loadingText = GameObject.FindObjectOfType<UnityEngine.UI.Slider>().transform.parent.GetComponentsInChildren<UnityEngine.UI.Text>()[0];
+        UnityEngine.UI.Text loadingText = Scene.Objects.Find(g => g.name == "LoadingText").GetComponent<UnityEngine.UI.Text>();
         string shown = null;
 
         PlayerLoop.RunUntil(() =>

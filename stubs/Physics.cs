@@ -79,7 +79,7 @@ namespace UnityEngine
                     Transform t = box.transform;
                     Vector3 localOrigin = t.InverseTransformPoint(origin);
                     Vector3 localDir = t.InverseTransformPoint(origin + dir) - localOrigin;
-                    Ray local = new Ray(localOrigin, Vector3.one) { direction = localDir };
+                    Ray local = new Ray { origin = localOrigin, direction = localDir };
                     if (new Bounds(box.center, box.size).IntersectRay(local, out float d, out Vector3 n) && d <= best)
                     {
                         best = d;
