@@ -44,7 +44,7 @@ public static class Program
         stick.OnPointerDown(new PointerEventData { position = (Vector2)stick.transform.position + new Vector2(0, 100) });
         PlayerLoop.RunFrame(100);
         stick.OnPointerUp(new PointerEventData());
-        Debug.Log("[host] The player walked from " + start + " to " + player.Tr.position);
+        Debug.Log("[host] The player walked from " + start + " to " + player.Tr.position + "; the in-game tutorial now shows its " + TutorialHandler.Instance.CurrentStage + " stage");
         PlayerLoop.RunFrame(10);
     }
 }
