@@ -38,6 +38,9 @@ public static class Park
 
     public static T Named<T>(string name) => Scene.Objects.Find(g => g.name == name).GetComponent<T>();
 
+    /// <summary>An avatar's child entry of that name, shown or not.</summary>
+    public static GameObject Entry(Component avatar, string name) => System.Array.Find(avatar.GetComponentsInChildren<Transform>(true), t => t.name == name).gameObject;
+
     /// <summary>A trigger with that tag (and name) in the world, entered by the player.</summary>
     public static GameObject Enter(string tag, string name = null, GameObject target = null)
     {

@@ -18,17 +18,15 @@ public class PhotonTests
         return copy.GetComponent<CG_MultiplayerCharacter_Photon>();
     }
 
-    static GameObject Entry(Component avatar, string name) => System.Array.Find(avatar.GetComponentsInChildren<Transform>(true), t => t.name == name).gameObject;
-
     [Fact]
     public void TheAvatarStreamsItsNameAndSongAndItsRpcsReachEveryCopy()
     {
         CG_MultiplayerCharacter_Photon other = Other();
         Assert.True(Mine.GetComponent<PhotonView>().isMine);
         Assert.Equal("Boy", other.CharacterName);
-        Assert.True(Entry(other, "Boy").activeSelf && !Entry(other, "Girl").activeSelf);
-        Assert.False(Entry(Mine, "Boy").GetComponent<Renderer>().enabled);
-        Assert.True(Entry(other, "Boy").GetComponent<Renderer>().enabled);
+        Assert.True(Park.Entry(other, "Boy").activeSelf && !Park.Entry(other, "Girl").activeSelf);
+        Assert.False(Park.Entry(Mine, "Boy").GetComponent<Renderer>().enabled);
+        Assert.True(Park.Entry(other, "Boy").GetComponent<Renderer>().enabled);
 
         Park.Find<DiscoHandler>().NextSong();
         PlayerLoop.RunFrame(2);
@@ -41,7 +39,7 @@ public class PhotonTests
         PlayerLoop.RunFrame();
         foreach (CG_MultiplayerCharacter_Photon copy in new[] { Mine, other })
         {
-            Assert.True(Entry(copy, "Boat_1").activeSelf && !Entry(copy, "Boat_2").activeSelf && Entry(copy, "Cart_1").activeSelf);
+            Assert.True(Park.Entry(copy, "Boat_1").activeSelf && !Park.Entry(copy, "Boat_2").activeSelf && Park.Entry(copy, "Cart_1").activeSelf);
             Assert.True(copy.CurrentAni.GetBool("SlideFront"));
         }
 

@@ -24,8 +24,6 @@ public class UnetTests
         return copy.GetComponent<CG_MultiplayerCharacter>();
     }
 
-    static GameObject Entry(Component avatar, string name) => System.Array.Find(avatar.GetComponentsInChildren<Transform>(true), t => t.name == name).gameObject;
-
     [Fact]
     public void CommandsReachTheServerAndDeltasReachEveryCopy()
     {
@@ -39,11 +37,11 @@ public class UnetTests
         Assert.Equal("Boy", owner.CharacterName);
         foreach (CG_MultiplayerCharacter copy in new[] { server, owner })
         {
-            Assert.True(Entry(copy, "Boy").activeSelf && !Entry(copy, "Girl").activeSelf);
-            Assert.True(Entry(copy, "Boat_1").activeSelf && Entry(copy, "Cart_1").activeSelf);
+            Assert.True(Park.Entry(copy, "Boy").activeSelf && !Park.Entry(copy, "Girl").activeSelf);
+            Assert.True(Park.Entry(copy, "Boat_1").activeSelf && Park.Entry(copy, "Cart_1").activeSelf);
         }
-        Assert.False(Entry(owner, "Boat_1").GetComponent<Renderer>().enabled);
-        Assert.True(Entry(server, "Boat_1").GetComponent<Renderer>().enabled);
+        Assert.False(Park.Entry(owner, "Boat_1").GetComponent<Renderer>().enabled);
+        Assert.True(Park.Entry(server, "Boat_1").GetComponent<Renderer>().enabled);
 
         Park.Player.Tr.position = new Vector3(3, 1, 2);
         Park.Player.Tr.eulerAngles = new Vector3(0, 90, 0);
