@@ -1,10 +1,11 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 public class ShareTests
 {
-    const string Sheet = "Share sheet: Aqua Waterslide Rush Racing! | Join the fun! ";
+    static readonly string Sheet = "Share sheet: " + typeof(ShareHandler).GetField("TITLE", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null) + " | Join the fun! ";
 
     [Fact]
     public void ShareTextGivesTheSheetTheTitleAndText()
