@@ -104,7 +104,6 @@ public class GameManager : MonoBehaviour
         MissionHandler.MissionEnum Mission = CurrentSlide.Mission;
 
         CurrentSlide = null;
-        IsRacing = false;
 
         MissionHandler.Instance.CheckMission(Mission);
     }
