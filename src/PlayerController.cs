@@ -282,7 +282,7 @@ public class PlayerController : MonoBehaviour
                 CanAirJump = true;
                 AirJumpTimer = 0;
 
-                if (MainCollider.material != PM_Movement)
+                if (Sliding == false && MainCollider.material != PM_Movement)
                 {
                     MainCollider.material = PM_Movement;
                 }
@@ -303,7 +303,7 @@ public class PlayerController : MonoBehaviour
             GroundBelow = false;
 
             // While airborne the collider uses PM_Sliding. It returns to PM_Movement on the ground
-            // or in water.
+            // unless sliding, or in water.
             if (MainCollider.material != PM_Sliding)
             {
                 MainCollider.material = PM_Sliding;
@@ -399,8 +399,6 @@ public class PlayerController : MonoBehaviour
             {
                 GroundAbove = false;
             }
-
-            s = 1;
 
             // The swim target cannot rise while something is within reach overhead.
             if (GroundAbove && s > 0)

@@ -22,6 +22,7 @@ public static class Park
         if (!prefs) PlayerPrefs.DeleteAll();
         Services.Store.AnswerPaid = false;
         Services.NotificationCentre.Scheduled.Clear();
+        UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetAxis("SwimmingHeight", 0);
         if (!tutorials)
         {
             PlayerPrefs.SetInt("TutorialFinished", 1);

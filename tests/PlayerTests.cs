@@ -1,6 +1,7 @@
 using System.Reflection;
 using EZCameraShake;
 using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
 using Xunit;
 
 public class PlayerTests
@@ -51,6 +52,7 @@ public class PlayerTests
         PlayerLoop.RunFrame(2);
 
         Assert.True(P.Sliding && P.CharacterAnimator.GetBool("Sliding"));
+        Assert.Same(P.PM_Sliding, P.GetComponent<CapsuleCollider>().material);
     }
 
     [Fact]
@@ -104,22 +106,28 @@ public class PlayerTests
     }
 
     [Fact]
-    public void EnteringWaterSwimsBelowTheSurfaceAndRisesTowardIt()
+    public void EnteringWaterSwimsBelowTheSurfaceAndTheAxisRaisesOrDivesToTheFloor()
     {
         FallIntoPool(3);
 
         Assert.True(P.Swimming && P.CharacterAnimator.GetBool("Swimming"));
         Assert.False(P.Rb.useGravity);
         Assert.Equal(-0.5f, Field("SwimmingSurfaceHeight"), 4);
-        Assert.Equal(-2 + 0.1f, Field("SwimmingHeight"), 2);
+        Assert.Equal(-2, Field("SwimmingHeight"), 2);
         Assert.True(P.BreathingBubbles.isPlaying);
         Assert.True(Park.Named<ParticleSystem>("PS_WaterSplash").isPlaying);
         Assert.StartsWith("Splash_", AudioManager.Instance.Source.OneShots[0].name);
 
+        CrossPlatformInputManager.SetAxis("SwimmingHeight", 1);
         PlayerLoop.RunFrame(100);
         Assert.True(Field("SwimmingHeight") > -0.6f);
         Assert.True(P.Tr.position.y > -0.7f);
         Assert.False(P.BreathingBubbles.isPlaying);
+
+        CrossPlatformInputManager.SetAxis("SwimmingHeight", -1);
+        PlayerLoop.RunFrame(100);
+        Assert.InRange(Field("SwimmingHeight"), -6, -4);
+        Assert.True(P.GroundBelow && P.BreathingBubbles.isPlaying);
     }
 
     [Theory]
@@ -129,7 +137,7 @@ public class PlayerTests
     public void SwimEntryDepthFollowsTheFallSpeed(float speed, float height)
     {
         FallIntoPool(speed);
-        Assert.Equal(height + 0.1f, Field("SwimmingHeight"), 2);
+        Assert.Equal(height, Field("SwimmingHeight"), 2);
     }
 
     [Fact]
