@@ -25,8 +25,8 @@ public class NotificationsHandler : MonoBehaviour
         // Index 12 is the last slot of the 13-entry array.
         Instance.AddNotification(12, "Your waterslides are waiting!", "Play now and race down the new slides!", "Group_PlayAgain", time);
 
-        // A stored 1 turns notifications off; a missing key or 0 leaves them on.
-        this.UseNotifications = PlayerPrefs.GetInt("UseNotifications", 0) == 1 ? false : true;
+        // A stored 0 turns notifications off; a missing key or 1 leaves them on.
+        this.UseNotifications = PlayerPrefs.GetInt("UseNotifications", 1) == 0 ? false : true;
 
         if (!this.UseNotifications)
         {

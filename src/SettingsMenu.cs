@@ -43,8 +43,8 @@ public class SettingsMenu : MonoBehaviour
 
 
         #region Notifications
-        // A missing key counts as notifications off.
-        if (PlayerPrefs.GetInt("UseNotifications", 0) == 1)
+        // A missing key counts as notifications on.
+        if (PlayerPrefs.GetInt("UseNotifications", 1) == 0)
         {
             Btn_NotificationsYes.sprite = Btn_NotificationsYes.GetComponent<SpriteSwap>().sprites[0];
             Btn_NotificationsNo.sprite = Btn_NotificationsNo.GetComponent<SpriteSwap>().sprites[1];

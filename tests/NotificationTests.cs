@@ -28,7 +28,7 @@ public class NotificationTests
     [Fact]
     public void NothingIsScheduledWhenTurnedOff()
     {
-        PlayerPrefs.SetInt("UseNotifications", 1);
+        PlayerPrefs.SetInt("UseNotifications", 0);
         Park.Load(prefs: true);
         Pause();
         Assert.Empty(NotificationCentre.Scheduled);

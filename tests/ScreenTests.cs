@@ -86,8 +86,8 @@ public class ScreenTests
 
         menu.SetNotifications(true);
         Assert.Equal(1, PlayerPrefs.GetInt("UseNotifications"));
-        Assert.Same(menu.Btn_NotificationsNo.GetComponent<SpriteSwap>().sprites[1], menu.Btn_NotificationsNo.sprite);
-        Assert.True(menu.Btn_NotificationsNo.GetComponent<UIScaler>().enabled);
+        Assert.Same(menu.Btn_NotificationsYes.GetComponent<SpriteSwap>().sprites[1], menu.Btn_NotificationsYes.sprite);
+        Assert.True(menu.Btn_NotificationsYes.GetComponent<UIScaler>().enabled);
     }
 
     [Fact]
