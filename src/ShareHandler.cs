@@ -75,7 +75,7 @@ public class ShareHandler : MonoBehaviour
 
         // the path to a video file stored in the Streaming Asset folder
         // tested on mp4 files
-        string videoPath = Application.streamingAssetsPath + "/StreamingAssets/small_1_1.mp4";
+        string videoPath = Application.streamingAssetsPath + "/small_1_1.mp4";
 
         // make a www request to get the file as data
         WWW data = new WWW(videoPath);
@@ -87,6 +87,7 @@ public class ShareHandler : MonoBehaviour
 
         // save the video file
         File.WriteAllBytes(filename, data.bytes);
+        data.Dispose();
 
         Debug.Log("videoPath: " + filename);
         // share the video by native sharing
@@ -98,6 +99,10 @@ public class ShareHandler : MonoBehaviour
         // ReadPixels below reads the screen buffer, which holds the finished frame, UI included,
         // only after end of frame.
         yield return new WaitForEndOfFrame();
+        if (this.tex != null)
+        {
+            Destroy(this.tex);
+        }
         this.tex = new RenderTexture(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32);
 
         // The name carries a running counter, so every share writes a new file. An existing file
@@ -117,9 +122,14 @@ public class ShareHandler : MonoBehaviour
         // Copies the capture into the render texture and reads it back into tex2d at the same
         // size.
         Graphics.Blit(screenImage, tex);
+        Destroy(screenImage);
 
         RenderTexture.active = this.tex;
 
+        if (this.tex2d != null)
+        {
+            Destroy(this.tex2d);
+        }
         this.tex2d = new Texture2D(tex.width, tex.height);
         this.tex2d.ReadPixels(new Rect(0, 0, tex.width, tex.height), 0, 0);
         this.tex2d.Apply();

@@ -208,5 +208,7 @@ namespace UnityEngine
             if (File.Exists(path)) bytes = File.ReadAllBytes(path);
             else bytes = new byte[0];
         }
+
+        public void Dispose() { }
     }
 }

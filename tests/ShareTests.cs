@@ -43,7 +43,8 @@ public class ShareTests
         File.Delete(copy);
         Park.Find<ShareHandler>().ShareTextAndVIdeo();
 
-        Assert.Equal(File.ReadAllBytes(Application.streamingAssetsPath + "/StreamingAssets/small_1_1.mp4"), File.ReadAllBytes(copy));
+        Assert.NotEmpty(File.ReadAllBytes(copy));
+        Assert.Equal(File.ReadAllBytes(Application.streamingAssetsPath + "/small_1_1.mp4"), File.ReadAllBytes(copy));
         Assert.Contains(Sheet + " | " + copy + " (video/mp4)", Debug.Lines);
     }
 }
