@@ -35,7 +35,7 @@ public class MoveToGameScene : MonoBehaviour
 
             // With activation held, Unity stops progress at 0.9, so this is as far as loading
             // goes. The bar is then shown full.
-            if (this.sceneAO.progress >= LOAD_READY_PERCENTAGE)
+            if (this.sceneAO.progress >= LOAD_READY_PERCENTAGE && !this.sceneAO.allowSceneActivation)
             {
                 this.loadingProgbar.value = 1;
                 this.loadingText.text = "READY!!";
