@@ -81,7 +81,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!NetworkClient.active)
     {
-      Debug.LogWarning((object) "[Client] function 'System.Void CG_MultiplayerCharacter::OnPositionChange(UnityEngine.Vector3)' called on server");
+      Debug.LogWarning("[Client] function 'System.Void CG_MultiplayerCharacter::OnPositionChange(UnityEngine.Vector3)' called on server");
     }
     else
     {
@@ -95,7 +95,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!NetworkClient.active)
     {
-      Debug.LogWarning((object) "[Client] function 'System.Void CG_MultiplayerCharacter::OnRotationChange(UnityEngine.Vector3)' called on server");
+      Debug.LogWarning("[Client] function 'System.Void CG_MultiplayerCharacter::OnRotationChange(UnityEngine.Vector3)' called on server");
     }
     else
     {
@@ -110,19 +110,19 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   public void OnCartChange(string CName)
   {
     NetworkCartName = CName;
-    Debug.Log((object) ("CartName: " + CartName));
+    Debug.Log("CartName: " + CartName);
   }
 
   public void OnSlideChange(string SLName)
   {
     NetworkSlideName = SLName;
-    Debug.Log((object) ("SlideName: " + SlideName));
+    Debug.Log("SlideName: " + SlideName);
   }
 
   public void OnCharacterChange(string CharName)
   {
     NetworkCharacterName = CharName;
-    Debug.Log((object) ("CharacterName: " + CharacterName));
+    Debug.Log("CharacterName: " + CharacterName);
   }
 
   [Command]
@@ -150,7 +150,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   [ClientCallback]
   private void Teleport(Vector3 TelPos)
   {
-    if (!NetworkClient.active || !base.isLocalPlayer)
+    if (!NetworkClient.active || !isLocalPlayer)
       return;
     CallCmdTeleport(TelPos);
   }
@@ -158,13 +158,13 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   [ClientCallback]
   private void TransmitPositionAndRotation()
   {
-    if (!NetworkClient.active || !base.isLocalPlayer)
+    if (!NetworkClient.active || !isLocalPlayer)
       return;
     // Rotation is sent on every call, but position only after moving more than 0.5 units from
     // LastPos. For example, 0.4 units of drift sends nothing, while 0.6 sends the position and
     // resets LastPos.
     CallCmdSendRotationToServer(Tr.eulerAngles);
-    if ((double) Vector3.Distance(Tr.position, LastPos) <= 0.5)
+    if (Vector3.Distance(Tr.position, LastPos) <= 0.5)
       return;
     CallCmdSendPositionToServer(Tr.position);
     LastPos = Tr.position;
@@ -189,7 +189,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
           CurrentAni = chars[index].GetComponent<Animator>();
           // Rebinding only on change keeps the auto-send setup for parameters 0–23 from repeating
           // every frame.
-          if ((Object) this.GetComponent<NetworkAnimator>().animator != (Object) CurrentAni)
+          if (this.GetComponent<NetworkAnimator>().animator != CurrentAni)
           {
             this.GetComponent<NetworkAnimator>().animator = CurrentAni;
             for (int index1 = 0; index1 < 24; ++index1)
@@ -234,14 +234,14 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
       // command is re-sent every frame.
       if (PlayerController.Instance.CharacterAnimator.gameObject.name != CharacterName)
         SpawnPlayer();
-      if ((Object) Tr != (Object) null)
+      if (Tr != null)
       {
         // The mirror copies the PlayerController pose every frame, and NetworkLatestPos is written
         // here as well.
-        Tr.position = PlayerController.Instance.Tr.position + new Vector3(0.0f, 0.0f, 0.0f);
+        Tr.position = PlayerController.Instance.Tr.position;
         Tr.eulerAngles = PlayerController.Instance.Tr.eulerAngles;
         NetworkLatestPos = Tr.position;
-        if ((Object) CurrentAni != (Object) null)
+        if (CurrentAni != null)
         {
           // Only these three parameters are copied, and each name must exist on both animators.
           CurrentAni.SetFloat("Movement", PlayerController.Instance.CharacterAnimator.GetFloat("Movement"));
@@ -285,8 +285,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!isLocalPlayer)
       return;
-    GameObject gameObject = PlayerController.Instance.CharacterAnimator.gameObject;
-    CallCmdSetCharacterName(gameObject.name);
+    CallCmdSetCharacterName(PlayerController.Instance.CharacterAnimator.gameObject.name);
     Teleport(PlayerController.Instance.Tr.position);
   }
 
@@ -401,25 +400,25 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   protected static void InvokeCmdCmdSetCharacterName(NetworkBehaviour obj, NetworkReader reader)
   {
     if (!NetworkServer.active)
-      Debug.LogError((object) "Command CmdSetCharacterName called on client.");
+      Debug.LogError("Command CmdSetCharacterName called on client.");
     else
-      ((CG_MultiplayerCharacter) (object) obj).CmdSetCharacterName(reader.ReadString());
+      ((CG_MultiplayerCharacter) obj).CmdSetCharacterName(reader.ReadString());
   }
 
   protected static void InvokeCmdCmdSetSlideName(NetworkBehaviour obj, NetworkReader reader)
   {
     if (!NetworkServer.active)
-      Debug.LogError((object) "Command CmdSetSlideName called on client.");
+      Debug.LogError("Command CmdSetSlideName called on client.");
     else
-      ((CG_MultiplayerCharacter) (object) obj).CmdSetSlideName(reader.ReadString());
+      ((CG_MultiplayerCharacter) obj).CmdSetSlideName(reader.ReadString());
   }
 
   protected static void InvokeCmdCmdSetCartName(NetworkBehaviour obj, NetworkReader reader)
   {
     if (!NetworkServer.active)
-      Debug.LogError((object) "Command CmdSetCartName called on client.");
+      Debug.LogError("Command CmdSetCartName called on client.");
     else
-      ((CG_MultiplayerCharacter) (object) obj).CmdSetCartName(reader.ReadString());
+      ((CG_MultiplayerCharacter) obj).CmdSetCartName(reader.ReadString());
   }
 
   protected static void InvokeCmdCmdSendPositionToServer(
@@ -427,9 +426,9 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
     NetworkReader reader)
   {
     if (!NetworkServer.active)
-      Debug.LogError((object) "Command CmdSendPositionToServer called on client.");
+      Debug.LogError("Command CmdSendPositionToServer called on client.");
     else
-      ((CG_MultiplayerCharacter) (object) obj).CmdSendPositionToServer(reader.ReadVector3());
+      ((CG_MultiplayerCharacter) obj).CmdSendPositionToServer(reader.ReadVector3());
   }
 
   protected static void InvokeCmdCmdSendRotationToServer(
@@ -437,17 +436,17 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
     NetworkReader reader)
   {
     if (!NetworkServer.active)
-      Debug.LogError((object) "Command CmdSendRotationToServer called on client.");
+      Debug.LogError("Command CmdSendRotationToServer called on client.");
     else
-      ((CG_MultiplayerCharacter) (object) obj).CmdSendRotationToServer(reader.ReadVector3());
+      ((CG_MultiplayerCharacter) obj).CmdSendRotationToServer(reader.ReadVector3());
   }
 
   protected static void InvokeCmdCmdTeleport(NetworkBehaviour obj, NetworkReader reader)
   {
     if (!NetworkServer.active)
-      Debug.LogError((object) "Command CmdTeleport called on client.");
+      Debug.LogError("Command CmdTeleport called on client.");
     else
-      ((CG_MultiplayerCharacter) (object) obj).CmdTeleport(reader.ReadVector3());
+      ((CG_MultiplayerCharacter) obj).CmdTeleport(reader.ReadVector3());
   }
 
   /// <summary>
@@ -458,7 +457,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!NetworkClient.active)
     {
-      Debug.LogError((object) "Command function CmdSetCharacterName called on server.");
+      Debug.LogError("Command function CmdSetCharacterName called on server.");
     }
     else
     {
@@ -471,7 +470,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short) 0);
         writer.Write((short) 5);
-        writer.WritePackedUInt32((uint) CG_MultiplayerCharacter.kCmdCmdSetCharacterName);
+        writer.WritePackedUInt32((uint) kCmdCmdSetCharacterName);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(name);
         SendCommandInternal(writer, 0, nameof (CmdSetCharacterName));
@@ -483,7 +482,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!NetworkClient.active)
     {
-      Debug.LogError((object) "Command function CmdSetSlideName called on server.");
+      Debug.LogError("Command function CmdSetSlideName called on server.");
     }
     else
     {
@@ -496,7 +495,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short) 0);
         writer.Write((short) 5);
-        writer.WritePackedUInt32((uint) CG_MultiplayerCharacter.kCmdCmdSetSlideName);
+        writer.WritePackedUInt32((uint) kCmdCmdSetSlideName);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(name);
         SendCommandInternal(writer, 0, nameof (CmdSetSlideName));
@@ -508,7 +507,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!NetworkClient.active)
     {
-      Debug.LogError((object) "Command function CmdSetCartName called on server.");
+      Debug.LogError("Command function CmdSetCartName called on server.");
     }
     else
     {
@@ -521,7 +520,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short) 0);
         writer.Write((short) 5);
-        writer.WritePackedUInt32((uint) CG_MultiplayerCharacter.kCmdCmdSetCartName);
+        writer.WritePackedUInt32((uint) kCmdCmdSetCartName);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(name);
         SendCommandInternal(writer, 0, nameof (CmdSetCartName));
@@ -533,7 +532,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!NetworkClient.active)
     {
-      Debug.LogError((object) "Command function CmdSendPositionToServer called on server.");
+      Debug.LogError("Command function CmdSendPositionToServer called on server.");
     }
     else
     {
@@ -546,7 +545,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short) 0);
         writer.Write((short) 5);
-        writer.WritePackedUInt32((uint) CG_MultiplayerCharacter.kCmdCmdSendPositionToServer);
+        writer.WritePackedUInt32((uint) kCmdCmdSendPositionToServer);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(Pos);
         SendCommandInternal(writer, 0, nameof (CmdSendPositionToServer));
@@ -558,7 +557,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!NetworkClient.active)
     {
-      Debug.LogError((object) "Command function CmdSendRotationToServer called on server.");
+      Debug.LogError("Command function CmdSendRotationToServer called on server.");
     }
     else
     {
@@ -571,7 +570,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short) 0);
         writer.Write((short) 5);
-        writer.WritePackedUInt32((uint) CG_MultiplayerCharacter.kCmdCmdSendRotationToServer);
+        writer.WritePackedUInt32((uint) kCmdCmdSendRotationToServer);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(Rot);
         SendCommandInternal(writer, 0, nameof (CmdSendRotationToServer));
@@ -583,7 +582,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   {
     if (!NetworkClient.active)
     {
-      Debug.LogError((object) "Command function CmdTeleport called on server.");
+      Debug.LogError("Command function CmdTeleport called on server.");
     }
     else
     {
@@ -596,7 +595,7 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
         NetworkWriter writer = new NetworkWriter();
         writer.Write((short) 0);
         writer.Write((short) 5);
-        writer.WritePackedUInt32((uint) CG_MultiplayerCharacter.kCmdCmdTeleport);
+        writer.WritePackedUInt32((uint) kCmdCmdTeleport);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(Pos);
         SendCommandInternal(writer, 0, nameof (CmdTeleport));
@@ -610,18 +609,18 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
   /// </summary>
   static CG_MultiplayerCharacter()
   {
-    CG_MultiplayerCharacter.kCmdCmdSetCharacterName = 2080923516;
-    NetworkBehaviour.RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), CG_MultiplayerCharacter.kCmdCmdSetCharacterName, new NetworkBehaviour.CmdDelegate(CG_MultiplayerCharacter.InvokeCmdCmdSetCharacterName));
-    CG_MultiplayerCharacter.kCmdCmdSetSlideName = 199143940;
-    NetworkBehaviour.RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), CG_MultiplayerCharacter.kCmdCmdSetSlideName, new NetworkBehaviour.CmdDelegate(CG_MultiplayerCharacter.InvokeCmdCmdSetSlideName));
-    CG_MultiplayerCharacter.kCmdCmdSetCartName = -654266717;
-    NetworkBehaviour.RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), CG_MultiplayerCharacter.kCmdCmdSetCartName, new NetworkBehaviour.CmdDelegate(CG_MultiplayerCharacter.InvokeCmdCmdSetCartName));
-    CG_MultiplayerCharacter.kCmdCmdSendPositionToServer = -590187527;
-    NetworkBehaviour.RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), CG_MultiplayerCharacter.kCmdCmdSendPositionToServer, new NetworkBehaviour.CmdDelegate(CG_MultiplayerCharacter.InvokeCmdCmdSendPositionToServer));
-    CG_MultiplayerCharacter.kCmdCmdSendRotationToServer = 230409550;
-    NetworkBehaviour.RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), CG_MultiplayerCharacter.kCmdCmdSendRotationToServer, new NetworkBehaviour.CmdDelegate(CG_MultiplayerCharacter.InvokeCmdCmdSendRotationToServer));
-    CG_MultiplayerCharacter.kCmdCmdTeleport = 780488853;
-    NetworkBehaviour.RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), CG_MultiplayerCharacter.kCmdCmdTeleport, new NetworkBehaviour.CmdDelegate(CG_MultiplayerCharacter.InvokeCmdCmdTeleport));
+    kCmdCmdSetCharacterName = 2080923516;
+    RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), kCmdCmdSetCharacterName, InvokeCmdCmdSetCharacterName);
+    kCmdCmdSetSlideName = 199143940;
+    RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), kCmdCmdSetSlideName, InvokeCmdCmdSetSlideName);
+    kCmdCmdSetCartName = -654266717;
+    RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), kCmdCmdSetCartName, InvokeCmdCmdSetCartName);
+    kCmdCmdSendPositionToServer = -590187527;
+    RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), kCmdCmdSendPositionToServer, InvokeCmdCmdSendPositionToServer);
+    kCmdCmdSendRotationToServer = 230409550;
+    RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), kCmdCmdSendRotationToServer, InvokeCmdCmdSendRotationToServer);
+    kCmdCmdTeleport = 780488853;
+    RegisterCommandDelegate(typeof (CG_MultiplayerCharacter), kCmdCmdTeleport, InvokeCmdCmdTeleport);
     NetworkCRC.RegisterBehaviour(nameof (CG_MultiplayerCharacter), 0);
   }
 
@@ -641,56 +640,56 @@ public partial class CG_MultiplayerCharacter : NetworkBehaviour
       writer.Write(LatestRot);
       return true;
     }
-    bool flag = false;
-    if (((int) syncVarDirtyBits & 1) != 0)
+    bool maskWritten = false;
+    if ((syncVarDirtyBits & 1) != 0)
     {
-      if (!flag)
+      if (!maskWritten)
       {
         writer.WritePackedUInt32(syncVarDirtyBits);
-        flag = true;
+        maskWritten = true;
       }
       writer.Write(CharacterName);
     }
-    if (((int) syncVarDirtyBits & 2) != 0)
+    if ((syncVarDirtyBits & 2) != 0)
     {
-      if (!flag)
+      if (!maskWritten)
       {
         writer.WritePackedUInt32(syncVarDirtyBits);
-        flag = true;
+        maskWritten = true;
       }
       writer.Write(SlideName);
     }
-    if (((int) syncVarDirtyBits & 4) != 0)
+    if ((syncVarDirtyBits & 4) != 0)
     {
-      if (!flag)
+      if (!maskWritten)
       {
         writer.WritePackedUInt32(syncVarDirtyBits);
-        flag = true;
+        maskWritten = true;
       }
       writer.Write(CartName);
     }
-    if (((int) syncVarDirtyBits & 8) != 0)
+    if ((syncVarDirtyBits & 8) != 0)
     {
-      if (!flag)
+      if (!maskWritten)
       {
         writer.WritePackedUInt32(syncVarDirtyBits);
-        flag = true;
+        maskWritten = true;
       }
       writer.Write(LatestPos);
     }
-    if (((int) syncVarDirtyBits & 16) != 0)
+    if ((syncVarDirtyBits & 16) != 0)
     {
-      if (!flag)
+      if (!maskWritten)
       {
         writer.WritePackedUInt32(syncVarDirtyBits);
-        flag = true;
+        maskWritten = true;
       }
       writer.Write(LatestRot);
     }
     // With nothing dirty, a zero mask is still written and false is returned.
-    if (!flag)
+    if (!maskWritten)
       writer.WritePackedUInt32(syncVarDirtyBits);
-    return flag;
+    return maskWritten;
   }
 
   public override void OnDeserialize(NetworkReader reader, bool initialState)

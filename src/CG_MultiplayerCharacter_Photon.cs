@@ -48,7 +48,7 @@ public class CG_MultiplayerCharacter_Photon : Photon.MonoBehaviour
       CurrentAni.SetTrigger("Slide");
     if (GameManager.Instance.CurrentSlidePosition == GameManager.SlidePositions.Lying)
       CurrentAni.SetTrigger("SlideFront");
-    Debug.Log((object) ("SlideName: " + SlideName));
+    Debug.Log("SlideName: " + SlideName);
   }
 
   [PunRPC]
@@ -56,14 +56,14 @@ public class CG_MultiplayerCharacter_Photon : Photon.MonoBehaviour
   {
     CartName = name;
     CurrentAni.SetTrigger("Slide");
-    Debug.Log((object) ("CartName: " + CartName));
+    Debug.Log("CartName: " + CartName);
   }
 
   [PunRPC]
   private void ShowEmoteRPC(int ID)
   {
     GetComponent<PopUpEmotes>().ShowEmoteMultiplayer(ID);
-    Debug.Log((object) ("ShowEmote: " + ID));
+    Debug.Log("ShowEmote: " + ID);
   }
 
   private void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
@@ -141,11 +141,11 @@ public class CG_MultiplayerCharacter_Photon : Photon.MonoBehaviour
     {
       if (PlayerController.Instance.CharacterAnimator.gameObject.name != CharacterName)
         SpawnPlayer();
-      if ((Object) Tr != (Object) null)
+      if (Tr != null)
       {
-        Tr.position = PlayerController.Instance.Tr.position + new Vector3(0.0f, 0.0f, 0.0f);
+        Tr.position = PlayerController.Instance.Tr.position;
         Tr.eulerAngles = PlayerController.Instance.Tr.eulerAngles;
-        if ((Object) CurrentAni != (Object) null)
+        if (CurrentAni != null)
         {
           CurrentAni.SetFloat("Movement", PlayerController.Instance.CharacterAnimator.GetFloat("Movement"));
           CurrentAni.SetBool("Grounded", PlayerController.Instance.CharacterAnimator.GetBool("Grounded"));
@@ -159,27 +159,27 @@ public class CG_MultiplayerCharacter_Photon : Photon.MonoBehaviour
   /// PhotonTargets.All also runs the RPC on the sender, so the local emote shows through the same
   /// path.
   /// </summary>
-  public void ShowEmote(int ID) => PV.RPC("ShowEmoteRPC", PhotonTargets.All, (object) ID);
+  public void ShowEmote(int ID) => PV.RPC("ShowEmoteRPC", PhotonTargets.All, ID);
 
   public void SpawnSlide()
   {
     if (!PV.isMine)
       return;
     CurrentSlide = SkinsHandler.Instance.Skins[PlayerPrefs.GetInt("SelectedBoat")].Go[0];
-    PV.RPC("SetSlideName", PhotonTargets.All, (object) CurrentSlide.name);
+    PV.RPC("SetSlideName", PhotonTargets.All, CurrentSlide.name);
   }
 
-  public void DisableSlide() => PV.RPC("SetSlideName", PhotonTargets.All, (object) string.Empty);
+  public void DisableSlide() => PV.RPC("SetSlideName", PhotonTargets.All, string.Empty);
 
   public void SpawnCart()
   {
     if (!PV.isMine)
       return;
     CurrentCart = SkinsHandler.Instance.CoasterCart[PlayerPrefs.GetInt("SelectedCoasterCart")].Go[0];
-    PV.RPC("SetCartName", PhotonTargets.All, (object) CurrentCart.name);
+    PV.RPC("SetCartName", PhotonTargets.All, CurrentCart.name);
   }
 
-  public void DisableCart() => PV.RPC("SetCartName", PhotonTargets.All, (object) string.Empty);
+  public void DisableCart() => PV.RPC("SetCartName", PhotonTargets.All, string.Empty);
 
   private void SpawnPlayer()
   {
@@ -187,8 +187,7 @@ public class CG_MultiplayerCharacter_Photon : Photon.MonoBehaviour
       return;
     // Registers this copy with PlayerController so local code can reach it.
     PlayerController.Instance.MultiplayerCharacter = this;
-    GameObject gameObject = PlayerController.Instance.CharacterAnimator.gameObject;
-    CharacterName = gameObject.name;
+    CharacterName = PlayerController.Instance.CharacterAnimator.gameObject.name;
   }
 
   private void DisableAllRenderes(GameObject GO)
