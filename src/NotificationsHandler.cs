@@ -40,8 +40,6 @@ public class NotificationsHandler : MonoBehaviour
         {
             // Now minus FinTime is negative only while the notification is still due.
             var timeSpan = DateTime.Now.Subtract(Notifications[i].FinTime);
-            var lol = (int)Mathf.Abs((float)timeSpan.TotalSeconds);
-
             var negSeconds = (int)timeSpan.TotalSeconds;
 
             if (negSeconds < 0)
@@ -64,12 +62,7 @@ public class NotificationsHandler : MonoBehaviour
           // cancel notification
             CancelNotification(ID);
 
-            var identifier = ID;
-
-            var title = Title;
-            var body = Body;
-
-            var secondsToAdd = (int)Mathf.Abs(Seconds);
+            var secondsToAdd = Mathf.Abs(Seconds);
             var minutesToAdd = 0;
             var hoursToAdd = 0;
 
@@ -88,7 +81,7 @@ public class NotificationsHandler : MonoBehaviour
 
             var timer = new TimeSpan(hoursToAdd, minutesToAdd, secondsToAdd);
 
-            NotificationCentre.Schedule(identifier, title, body, Group, timer);
+            NotificationCentre.Schedule(ID, Title, Body, Group, timer);
         }
     }
 
@@ -120,13 +113,13 @@ public class NotificationsHandler : MonoBehaviour
             {
                 var timeSpan = DateTime.Now.Subtract(Notifications[i].FinTime);
                 // The seconds left until FinTime. For example, 90 seconds ahead gives 90.
-                var lol = (int)Mathf.Abs((float)timeSpan.TotalSeconds);
+                var secondsLeft = (int)Mathf.Abs((float)timeSpan.TotalSeconds);
 
                 var negSeconds = (int)timeSpan.TotalSeconds;
 
                 if (negSeconds < 0)
                 {
-                    Instance.SetNotification(i, Notifications[i].Title, Notifications[i].Body, Notifications[i].Group, lol);
+                    Instance.SetNotification(i, Notifications[i].Title, Notifications[i].Body, Notifications[i].Group, secondsLeft);
                 }
             }                      
         }
