@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 
-public partial class CG_MultiplayerCharacter : NetworkBehaviour
+public class CG_MultiplayerCharacter : NetworkBehaviour
 {
   /// <summary>
   /// Mirror avatar for one player under UNET. The owning client sends its choices and pose to the

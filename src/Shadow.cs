@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class Shadow : MonoBehaviour
+public class Shadow : MonoBehaviour
 {
     public Transform Target;
     Transform Tr;
